@@ -82,8 +82,7 @@ namespace UnknownKanjiCatcher
 
 		protected static bool InHiraganaBlock(Char wchar)
 		{
-			// Runs to 0x309E, so 0x309F and the codes before 0x3041 are not ignored by this check.
-			return wchar >= 0x3041 && wchar <= 0x309E;
+			return wchar >= 0x3040 && wchar <= 0x309F;
 		}
 
 		protected static bool InHalfAndFullWidthBlock(Char wchar)

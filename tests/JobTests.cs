@@ -54,7 +54,7 @@ public class JobTests
 	[Fact]
 	public void Typing_lists_the_unknown_kanji_of_each_line()
 	{
-		Assert.EndsWith("txtUnknownKanji: Line 1: 月, 月, \nLine 2: 火, \n", Run("txtSentence ゞ月はカナaＡｶ、。月\\n一火", "A", "1:一"));
+		Assert.EndsWith("txtUnknownKanji: Line 1: 月, 月, \nLine 2: 火, \n", Run("txtSentence ゟゞ月はカナaＡｶ、。月\\n一火", "A", "1:一"));
 	}
 
 	[Fact]
