@@ -24,8 +24,8 @@ namespace AppKit
 				.ToDictionary(t => t.GetCustomAttribute<RegisterAttribute>().Name);
 			var storyboard = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "Main.storyboard"));
 			var objects = new Dictionary<string, object>();
-			foreach (var element in storyboard.Descendants())
-				objects[(string)element.Attribute("id") ?? ""] = types.GetValueOrDefault((string)element.Attribute("customClass") ?? "") is Type type
+			foreach (var element in storyboard.Descendants().Where(element => element.Attribute("id") != null))
+				objects[(string)element.Attribute("id")] = types.GetValueOrDefault((string)element.Attribute("customClass") ?? "") is Type type
 					? type.GetConstructor(new[] { typeof(IntPtr) })?.Invoke(new object[] { IntPtr.Zero }) ?? Activator.CreateInstance(type)
 					: element.Name.LocalName switch
 					{
@@ -84,8 +84,10 @@ namespace AppKit
 		public virtual void WillTerminate(NSNotification notification) { }
 	}
 
-	public class NSViewController(IntPtr handle) : NSObject
+	public class NSViewController : NSObject
 	{
+		public NSViewController(IntPtr handle) { }
+
 		public virtual NSObject RepresentedObject { get; set; }
 
 		public virtual void ViewDidLoad() { }
