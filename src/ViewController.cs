@@ -54,9 +54,8 @@ namespace UnknownKanjiCatcher
 		void SetTextbooksList()
 		{
 			cbxTextbooks.AddItem("No textbooks found");
-			// Relative to the working directory, so launching from elsewhere finds no textbooks or
-			// throws.
-			foreach (var file in System.IO.Directory.GetFiles("textbooks", "*.txt"))
+			// Relative to the working directory, so launching from elsewhere finds no textbooks.
+			foreach (var file in System.IO.Directory.Exists("textbooks") ? System.IO.Directory.GetFiles("textbooks", "*.txt") : new string[0])
 			{
 				// Trim off folders
 				var startOfFileName = file.IndexOf("/", StringComparison.Ordinal) + 1;
@@ -129,9 +128,7 @@ namespace UnknownKanjiCatcher
 		{
 			// HACK to close app. This might cause problem if other NSViewControllers call ViewDidDisappear
 			base.ViewDidDisappear();
-			// Throwing here ends the process when the window closes; any other caller of this
-			// would crash as well.
-			throw new Exception();
+			NSApplication.SharedApplication.Terminate(this);
 		}
 
 		[Outlet]
@@ -186,11 +183,14 @@ namespace UnknownKanjiCatcher
 
 			for (int i = 0; i < lines.Length; i++)
 			{
+				if (!lines[i].Contains(':'))
+					continue;
 				// Assume all lines start with a chapter number
 				var chapter = Convert.ToInt32(lines[i].Substring(0, lines[i].IndexOf(':')));
 				// Everything after the first colon counts as kanji, spaces included.
 				var items = lines[i].Substring(lines[i].IndexOf(':')+1).ToCharArray();
-				ChapterItems.Add(chapter, new SortedSet<Char>(items));
+				if (!ChapterItems.TryAdd(chapter, new SortedSet<Char>(items)))
+					ChapterItems[chapter].UnionWith(items);
 			}
 
 			cbxLesson.RemoveAllItems();

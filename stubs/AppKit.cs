@@ -14,6 +14,8 @@ namespace AppKit
 	{
 		const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.IgnoreCase;
 
+		public static NSApplication SharedApplication { get; } = new NSApplication();
+
 		public NSApplicationDelegate Delegate { get; set; }
 
 		public static void Init() { }
@@ -29,7 +31,7 @@ namespace AppKit
 					? type.GetConstructor(new[] { typeof(IntPtr) })?.Invoke(new object[] { IntPtr.Zero }) ?? Activator.CreateInstance(type)
 					: element.Name.LocalName switch
 					{
-						"application" => new NSApplication(),
+						"application" => SharedApplication,
 						"popUpButton" => new NSPopUpButton(),
 						"textView" => new NSTextView(),
 						"textField" => new NSTextField(),
@@ -56,9 +58,8 @@ namespace AppKit
 			}
 
 			var controllers = objects.Values.OfType<NSViewController>().ToList();
-			var application = objects.Values.OfType<NSApplication>().First();
 			controllers.ForEach(controller => controller.ViewDidLoad());
-			application.Delegate.DidFinishLaunching(new NSNotification());
+			SharedApplication.Delegate.DidFinishLaunching(new NSNotification());
 			// The first pass, with no line read, shows the window as it starts.
 			for (var line = ""; line != null; line = Console.ReadLine())
 			{
@@ -73,8 +74,10 @@ namespace AppKit
 					Console.WriteLine(name + ": " + control);
 			}
 			controllers.ForEach(controller => { controller.ViewWillDisappear(); controller.ViewDidDisappear(); });
-			application.Delegate.WillTerminate(new NSNotification());
 		}
+
+		// Main returns once the window is closed, which ends the program.
+		public void Terminate(NSObject sender) => Delegate.WillTerminate(new NSNotification());
 	}
 
 	public class NSApplicationDelegate : NSObject

@@ -11,7 +11,8 @@ public class JobTests
 	string Run(string input, params string[] textbooks)
 	{
 		var folder = Directory.CreateTempSubdirectory().FullName;
-		Directory.CreateDirectory(Path.Combine(folder, "textbooks"));
+		if (textbooks.Length > 0)
+			Directory.CreateDirectory(Path.Combine(folder, "textbooks"));
 		for (int i = 0; i < textbooks.Length; i += 2)
 			File.WriteAllText(Path.Combine(folder, "textbooks", textbooks[i] + ".txt"), textbooks[i + 1]);
 		Directory.SetCurrentDirectory(folder);
@@ -61,6 +62,6 @@ public class JobTests
 	public void Closing_the_window_ends_the_program()
 	{
 		Run("", "A", "1:一");
-		Assert.Equal("ViewDidDisappear", closing.InnerException.TargetSite.Name);
+		Assert.Null(closing);
 	}
 }
