@@ -61,11 +61,11 @@ namespace UnknownKanjiCatcher
 				var startOfFileName = file.IndexOf("/", StringComparison.Ordinal) + 1;
 
 				// Trim off ".txt"
-				var yearLength = file.LastIndexOf(".", StringComparison.Ordinal) - startOfFileName;
+				var fileNameLength = file.LastIndexOf(".", StringComparison.Ordinal) - startOfFileName;
 
 				// With no textbooks, only the placeholder stays and the change handler below finds
 				// no matching file and returns.
-				cbxTextbooks.AddItem(file.Substring(startOfFileName, yearLength));
+				cbxTextbooks.AddItem(file.Substring(startOfFileName, fileNameLength));
 			}
 
 			if (cbxTextbooks.ItemCount > 1)
